@@ -78,13 +78,14 @@ namespace AutomatizovanySklad.Core.Migrations
                 }
             );
 
-            // Three stock cards. Only Polystyrén gets a product list, and its Pocet of 1010 equals
+            // Three active stock cards. Only Polystyrén gets a product list, and its Pocet of 1010 equals
             // the sum of its five quantities (10 + 100 + 200 + 300 + 400). Kladiva and Lopaty set
             // only MaxPocet and leave Pocet at its default.
             context.Karty.AddOrUpdate(
                 new Karta
                 {
                     Nazev = "Polystyrén",
+                    JeAktivni = true,
                     Pocet = 1010,
                     MaxPocet = 2000,
                     DatumUpravy = DateTime.UtcNow,
@@ -148,6 +149,7 @@ namespace AutomatizovanySklad.Core.Migrations
                 new Karta
                 {
                     Nazev = "Kladiva",
+                    JeAktivni = true,
                     MaxPocet = 150,
                     DatumUpravy = DateTime.UtcNow,
                     DatumVytvoreni = DateTime.UtcNow,
@@ -157,6 +159,7 @@ namespace AutomatizovanySklad.Core.Migrations
                 new Karta
                 {
                     Nazev = "Lopaty",
+                    JeAktivni = true,
                     MaxPocet = 60,
                     DatumUpravy = DateTime.UtcNow,
                     DatumVytvoreni = DateTime.UtcNow,

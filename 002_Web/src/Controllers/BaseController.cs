@@ -1,6 +1,5 @@
 using AutomatizovanySklad.Core;
 using AutomatizovanySklad.Core.Entity;
-using AutomatizovanySklad.Core.Interface;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
 using System.Collections.Generic;

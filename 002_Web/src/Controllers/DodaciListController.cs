@@ -8,15 +8,12 @@ using AutomatizovanySklad.Core.Entity;
 using System.IO;
 using System.Web.Script.Serialization;
 using System.Data.Entity;
-using AutomatizovanySklad.Core.Entity.PomocneTridy;
 using WebGrease.Css.Extensions;
 using System.Data;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Migrations;
-using Web.Models.Page.Setter;
 using Web.Models.Karta.Produkt;
 using Web.Models.Karta;
-using Web.Models.Page.Subjekty;
 
 namespace Web.Controllers
 {

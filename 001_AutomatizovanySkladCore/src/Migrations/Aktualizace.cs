@@ -1,0 +1,192 @@
+namespace AutomatizovanySklad.Core.Migrations
+{
+    using System;
+    using System.Data.Entity.Migrations;
+    
+    public partial class Aktualizace : DbMigration
+    {
+        /// <summary>
+        /// Takes the schema of Migrace to the current entities: the audit fields, JeAktivni, the card's stock and
+        /// the delivery note's code and type. Columns that no entity has any more are dropped.
+        /// </summary>
+        public override void Up()
+        {
+            DropForeignKey("dbo.Subjekts", "Karta_Id", "dbo.Kartas");
+            DropIndex("dbo.Subjekts", new[] { "Karta_Id" });
+            RenameColumn(table: "dbo.Soubors", name: "Soubor", newName: "Obsah");
+            AddColumn("dbo.Adresas", "Cislo", c => c.String());
+            AddColumn("dbo.DodaciLists", "KodDodacihoListu", c => c.String());
+            AddColumn("dbo.DodaciLists", "TypTransakce", c => c.Int(nullable: false));
+            AddColumn("dbo.DodaciLists", "JeAktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.DodaciLists", "DatumVytvoreni", c => c.DateTime(nullable: false));
+            AddColumn("dbo.DodaciLists", "VytvorilId", c => c.Int(nullable: false));
+            AddColumn("dbo.DodaciLists", "DatumUpravy", c => c.DateTime());
+            AddColumn("dbo.DodaciLists", "UpravilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "Kod", c => c.String());
+            AddColumn("dbo.Produkts", "Pocet", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "TypTransakce", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "DatumVytvoreni", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Produkts", "VytvorilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "DatumUpravy", c => c.DateTime());
+            AddColumn("dbo.Produkts", "UpravilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Soubors", "NazevSouboru", c => c.String());
+            AddColumn("dbo.Soubors", "TypSouboru", c => c.String());
+            AddColumn("dbo.Subjekts", "Jmeno", c => c.String());
+            AddColumn("dbo.Subjekts", "Poznamka", c => c.String());
+            AddColumn("dbo.Subjekts", "TypSubjektu", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "JeAktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Subjekts", "DatumVytvoreni", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Subjekts", "VytvorilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "DatumUpravy", c => c.DateTime());
+            AddColumn("dbo.Subjekts", "UpravilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "MernaJednotka", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "Pocet", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "MaxPocet", c => c.Int());
+            AddColumn("dbo.Kartas", "JeAktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Kartas", "DatumVytvoreni", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Kartas", "VytvorilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "DatumUpravy", c => c.DateTime());
+            AddColumn("dbo.Kartas", "UpravilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Kontakts", "Webovky", c => c.String());
+            AddColumn("dbo.Zamestnanecs", "Poznamka", c => c.String());
+            AddColumn("dbo.Zamestnanecs", "TypZamestnance", c => c.Int(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "JeAktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "DatumVytvoreni", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "VytvorilId", c => c.Int(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "DatumUpravy", c => c.DateTime());
+            AddColumn("dbo.Zamestnanecs", "UpravilId", c => c.Int(nullable: false));
+            DropColumn("dbo.Adresas", "Stat");
+            DropColumn("dbo.Adresas", "PSC");
+            DropColumn("dbo.DodaciLists", "Cislo");
+            DropColumn("dbo.DodaciLists", "Typ");
+            DropColumn("dbo.DodaciLists", "Datum");
+            DropColumn("dbo.DodaciLists", "PocetPolozek");
+            DropColumn("dbo.DodaciLists", "ZadatelCas");
+            DropColumn("dbo.DodaciLists", "VydalId");
+            DropColumn("dbo.Produkts", "Nazev");
+            DropColumn("dbo.Produkts", "DodaciListUvolnil");
+            DropColumn("dbo.Produkts", "DodaciListVydal");
+            DropColumn("dbo.Produkts", "DodaciListCas");
+            DropColumn("dbo.Produkts", "MnozstviPozadovano");
+            DropColumn("dbo.Produkts", "DatumVydani");
+            DropColumn("dbo.Produkts", "MnozstviVydano");
+            DropColumn("dbo.Produkts", "Sarze");
+            DropColumn("dbo.Produkts", "Verze");
+            DropColumn("dbo.Soubors", "Nazev");
+            DropColumn("dbo.Soubors", "Typ");
+            DropColumn("dbo.Subjekts", "Nazev");
+            DropColumn("dbo.Subjekts", "FIleName");
+            DropColumn("dbo.Subjekts", "Upravil");
+            DropColumn("dbo.Subjekts", "Upraveno");
+            DropColumn("dbo.Subjekts", "Vytvoril");
+            DropColumn("dbo.Subjekts", "Vytvoreno");
+            DropColumn("dbo.Subjekts", "Verze");
+            DropColumn("dbo.Subjekts", "Aktivni");
+            DropColumn("dbo.Subjekts", "Karta_Id");
+            DropColumn("dbo.Kartas", "CelkovyPocetProduktu");
+            DropColumn("dbo.Kartas", "MinimalniPocetProduktu");
+            DropColumn("dbo.Kartas", "Upraveno");
+            DropColumn("dbo.Kartas", "UpRavidId");
+            DropColumn("dbo.Kartas", "Vytvroeno");
+            DropColumn("dbo.Kartas", "VytvoridId");
+            DropColumn("dbo.Kontakts", "ObchodniJmeno");
+            DropColumn("dbo.Zamestnanecs", "Heslo");
+            DropColumn("dbo.Zamestnanecs", "Upravil");
+            DropColumn("dbo.Zamestnanecs", "Upraveno");
+            DropColumn("dbo.Zamestnanecs", "Vytvoril");
+            DropColumn("dbo.Zamestnanecs", "Vytvoreno");
+            DropColumn("dbo.Zamestnanecs", "Verze");
+            DropColumn("dbo.Zamestnanecs", "Aktivni");
+        }
+        
+        public override void Down()
+        {
+            AddColumn("dbo.Zamestnanecs", "Aktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "Verze", c => c.Int(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "Vytvoreno", c => c.DateTime());
+            AddColumn("dbo.Zamestnanecs", "Vytvoril", c => c.Int(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "Upraveno", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "Upravil", c => c.Int(nullable: false));
+            AddColumn("dbo.Zamestnanecs", "Heslo", c => c.String(maxLength: 100));
+            AddColumn("dbo.Kontakts", "ObchodniJmeno", c => c.String(maxLength: 100));
+            AddColumn("dbo.Kartas", "VytvoridId", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "Vytvroeno", c => c.DateTime());
+            AddColumn("dbo.Kartas", "UpRavidId", c => c.Int(nullable: false));
+            AddColumn("dbo.Kartas", "Upraveno", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Kartas", "MinimalniPocetProduktu", c => c.Int());
+            AddColumn("dbo.Kartas", "CelkovyPocetProduktu", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "Karta_Id", c => c.Int());
+            AddColumn("dbo.Subjekts", "Aktivni", c => c.Boolean(nullable: false));
+            AddColumn("dbo.Subjekts", "Verze", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "Vytvoreno", c => c.DateTime());
+            AddColumn("dbo.Subjekts", "Vytvoril", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "Upraveno", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Subjekts", "Upravil", c => c.Int(nullable: false));
+            AddColumn("dbo.Subjekts", "FIleName", c => c.String(maxLength: 255));
+            AddColumn("dbo.Subjekts", "Nazev", c => c.String(maxLength: 100));
+            AddColumn("dbo.Soubors", "Typ", c => c.String(maxLength: 100));
+            AddColumn("dbo.Soubors", "Nazev", c => c.String(maxLength: 255));
+            AddColumn("dbo.Produkts", "Verze", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "Sarze", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "MnozstviVydano", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "DatumVydani", c => c.DateTime());
+            AddColumn("dbo.Produkts", "MnozstviPozadovano", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "DodaciListCas", c => c.DateTime(nullable: false));
+            AddColumn("dbo.Produkts", "DodaciListVydal", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "DodaciListUvolnil", c => c.Int(nullable: false));
+            AddColumn("dbo.Produkts", "Nazev", c => c.String(maxLength: 100));
+            AddColumn("dbo.DodaciLists", "VydalId", c => c.Int(nullable: false));
+            AddColumn("dbo.DodaciLists", "ZadatelCas", c => c.DateTime());
+            AddColumn("dbo.DodaciLists", "PocetPolozek", c => c.Int(nullable: false));
+            AddColumn("dbo.DodaciLists", "Datum", c => c.DateTime(nullable: false));
+            AddColumn("dbo.DodaciLists", "Typ", c => c.Int(nullable: false));
+            AddColumn("dbo.DodaciLists", "Cislo", c => c.String());
+            AddColumn("dbo.Adresas", "PSC", c => c.String(maxLength: 5));
+            AddColumn("dbo.Adresas", "Stat", c => c.String(maxLength: 100));
+            DropColumn("dbo.Zamestnanecs", "UpravilId");
+            DropColumn("dbo.Zamestnanecs", "DatumUpravy");
+            DropColumn("dbo.Zamestnanecs", "VytvorilId");
+            DropColumn("dbo.Zamestnanecs", "DatumVytvoreni");
+            DropColumn("dbo.Zamestnanecs", "JeAktivni");
+            DropColumn("dbo.Zamestnanecs", "TypZamestnance");
+            DropColumn("dbo.Zamestnanecs", "Poznamka");
+            DropColumn("dbo.Kontakts", "Webovky");
+            DropColumn("dbo.Kartas", "UpravilId");
+            DropColumn("dbo.Kartas", "DatumUpravy");
+            DropColumn("dbo.Kartas", "VytvorilId");
+            DropColumn("dbo.Kartas", "DatumVytvoreni");
+            DropColumn("dbo.Kartas", "JeAktivni");
+            DropColumn("dbo.Kartas", "MaxPocet");
+            DropColumn("dbo.Kartas", "Pocet");
+            DropColumn("dbo.Kartas", "MernaJednotka");
+            DropColumn("dbo.Subjekts", "UpravilId");
+            DropColumn("dbo.Subjekts", "DatumUpravy");
+            DropColumn("dbo.Subjekts", "VytvorilId");
+            DropColumn("dbo.Subjekts", "DatumVytvoreni");
+            DropColumn("dbo.Subjekts", "JeAktivni");
+            DropColumn("dbo.Subjekts", "TypSubjektu");
+            DropColumn("dbo.Subjekts", "Poznamka");
+            DropColumn("dbo.Subjekts", "Jmeno");
+            DropColumn("dbo.Soubors", "TypSouboru");
+            DropColumn("dbo.Soubors", "NazevSouboru");
+            DropColumn("dbo.Produkts", "UpravilId");
+            DropColumn("dbo.Produkts", "DatumUpravy");
+            DropColumn("dbo.Produkts", "VytvorilId");
+            DropColumn("dbo.Produkts", "DatumVytvoreni");
+            DropColumn("dbo.Produkts", "TypTransakce");
+            DropColumn("dbo.Produkts", "Pocet");
+            DropColumn("dbo.Produkts", "Kod");
+            DropColumn("dbo.DodaciLists", "UpravilId");
+            DropColumn("dbo.DodaciLists", "DatumUpravy");
+            DropColumn("dbo.DodaciLists", "VytvorilId");
+            DropColumn("dbo.DodaciLists", "DatumVytvoreni");
+            DropColumn("dbo.DodaciLists", "JeAktivni");
+            DropColumn("dbo.DodaciLists", "TypTransakce");
+            DropColumn("dbo.DodaciLists", "KodDodacihoListu");
+            DropColumn("dbo.Adresas", "Cislo");
+            RenameColumn(table: "dbo.Soubors", name: "Obsah", newName: "Soubor");
+            CreateIndex("dbo.Subjekts", "Karta_Id");
+            AddForeignKey("dbo.Subjekts", "Karta_Id", "dbo.Kartas", "Id");
+        }
+    }
+}
