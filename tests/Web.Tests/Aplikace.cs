@@ -1,0 +1,142 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Web.Tests;
+
+/// <summary>
+/// Starts the built application with scripts/start.sh on free local ports, from a copy of the web root with a
+/// database of its own (the update step runs on it), and stops it afterwards.
+/// </summary>
+public sealed class Aplikace : IDisposable
+{
+    public string Koren { get; }
+    public string Adresar { get; }
+    public string Url { get; }
+    public string PostaAdresar { get; }
+    private readonly Dictionary<string, string> _prostredi;
+
+    public Aplikace()
+    {
+        Koren = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(Koren, "AutomatizovanySklad.slnx"))) Koren = Path.GetDirectoryName(Koren);
+        Adresar = Directory.CreateTempSubdirectory("sklad-test-").FullName;
+        var web = Path.Combine(Adresar, "web");
+        Kopiruj(Path.Combine(Koren, "002_Web", "src"), web);
+        PostaAdresar = Path.Combine(Adresar, "posta");
+        var port = VolnyPort();
+        Url = $"http://127.0.0.1:{port}";
+        _prostredi = new Dictionary<string, string>
+        {
+            ["WEB_ROOT"] = web, ["PORT"] = port.ToString(), ["FCGI_PORT"] = VolnyPort().ToString(),
+            ["RUN_DIR"] = Path.Combine(Adresar, "run"),
+        };
+        Spust("start.sh");
+        using var klient = new HttpClient();
+        for (var i = 0; i < 120; i++)
+        {
+            try { if (klient.GetAsync(Url + "/Account/Prihlasit").Result.StatusCode == HttpStatusCode.OK) return; }
+            catch (AggregateException) { }
+            Thread.Sleep(500);
+        }
+        throw new InvalidOperationException("The application did not start.");
+    }
+
+    public void Dispose()
+    {
+        Spust("stop.sh");
+        Directory.Delete(Adresar, true);
+    }
+
+    private void Spust(string skript)
+    {
+        var info = new System.Diagnostics.ProcessStartInfo(Path.Combine(Koren, "scripts", skript)) { RedirectStandardOutput = true };
+        foreach (var p in _prostredi) info.Environment[p.Key] = p.Value;
+        using var proces = System.Diagnostics.Process.Start(info);
+        proces.StandardOutput.ReadToEnd();
+        proces.WaitForExit();
+        if (proces.ExitCode != 0) throw new InvalidOperationException(skript + " failed");
+    }
+
+    private static void Kopiruj(string z, string kam)
+    {
+        foreach (var soubor in Directory.EnumerateFiles(z, "*", SearchOption.AllDirectories))
+        {
+            var relativni = Path.GetRelativePath(z, soubor);
+            if (relativni.StartsWith("App_Data")) continue;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(kam, relativni)));
+            File.Copy(soubor, Path.Combine(kam, relativni));
+        }
+    }
+
+    private static int VolnyPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    private readonly HashSet<string> _ucty = new();
+
+    /// <summary>A signed-in browser; the account is registered on first use (password "heslo123").</summary>
+    public Prohlizec Prihlas(string email, string heslo = "heslo123")
+    {
+        var prohlizec = new Prohlizec(Url);
+        if (_ucty.Add(email)) prohlizec.Post("/Account/Registrovat", ("Email", email), ("Heslo", heslo), ("PotvrzeniHesla", heslo));
+        else prohlizec.Post("/Account/Prihlasit", ("Email", email), ("Heslo", heslo));
+        return prohlizec;
+    }
+}
+
+[CollectionDefinition("Aplikace")]
+public class AplikaceKolekce : ICollectionFixture<Aplikace> { }
+
+/// <summary>An HTTP client with a cookie jar that follows redirects; Adresa is the page it ended on.</summary>
+public sealed class Prohlizec
+{
+    private readonly HttpClient _klient;
+    public string Adresa { get; private set; }
+
+    public Prohlizec(string url, bool presmerovat = true)
+    {
+        _klient = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = presmerovat })
+            { BaseAddress = new Uri(url) };
+    }
+
+    public HttpResponseMessage Odeslat(HttpRequestMessage pozadavek)
+    {
+        var odpoved = _klient.Send(pozadavek);
+        Adresa = odpoved.RequestMessage.RequestUri.PathAndQuery;
+        return odpoved;
+    }
+
+    public string Get(string url) => Text(Odeslat(new HttpRequestMessage(HttpMethod.Get, url)));
+
+    public byte[] Stahni(string url) => Odeslat(new HttpRequestMessage(HttpMethod.Get, url)).Content.ReadAsByteArrayAsync().Result;
+
+    public string Post(string url, params (string, string)[] pole) =>
+        Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) }));
+
+    /// <summary>A multipart form with one file field.</summary>
+    public string PostSoubor(string url, string poleSouboru, string nazev, byte[] obsah, params (string, string)[] pole)
+    {
+        var formular = new MultipartFormDataContent();
+        foreach (var p in pole) formular.Add(new StringContent(p.Item2), p.Item1);
+        formular.Add(new ByteArrayContent(obsah), poleSouboru, nazev);
+        return Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = formular }));
+    }
+
+    private static string Text(HttpResponseMessage odpoved)
+    {
+        var text = WebUtility.HtmlDecode(odpoved.Content.ReadAsStringAsync().Result);
+        if (odpoved.StatusCode == HttpStatusCode.InternalServerError) throw new InvalidOperationException(text);
+        return text;
+    }
+
+    /// <summary>The first value of a hidden or text input in the page.</summary>
+    public static string Hodnota(string stranka, string jmeno) =>
+        Regex.Match(stranka, $"name=\"{Regex.Escape(jmeno)}\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+}
