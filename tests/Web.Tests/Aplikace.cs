@@ -125,7 +125,9 @@ public sealed class Prohlizec
     {
         var formular = new MultipartFormDataContent();
         foreach (var p in pole) formular.Add(new StringContent(p.Item2), p.Item1);
-        formular.Add(new ByteArrayContent(obsah), poleSouboru, nazev);
+        var soubor = new ByteArrayContent(obsah);
+        soubor.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("text/plain");
+        formular.Add(soubor, poleSouboru, nazev);
         return Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = formular }));
     }
 
@@ -135,6 +137,10 @@ public sealed class Prohlizec
         if (odpoved.StatusCode == HttpStatusCode.InternalServerError) throw new InvalidOperationException(text);
         return text;
     }
+
+    /// <summary>The Id in the first link to <paramref name="akce"/> after <paramref name="text"/> in the page.</summary>
+    public static int Id(string stranka, string text, string akce) =>
+        int.Parse(Regex.Match(stranka, Regex.Escape(text) + "[\\s\\S]*?" + Regex.Escape(akce) + "[/=](\\d+)").Groups[1].Value);
 
     /// <summary>The first value of a hidden or text input in the page.</summary>
     public static string Hodnota(string stranka, string jmeno) =>

@@ -10,6 +10,6 @@ namespace AutomatizovanySklad.Core.Entity
         Kus,
         [Display(Name = "Balík")]
         Balik,
-        Paleta = 1
+        Paleta = 2
     }
 }

@@ -79,7 +79,7 @@ namespace AutomatizovanySklad.Core.Migrations
             );
 
             // Three active stock cards. Only Polystyrén gets a product list, and its Pocet of 1010 equals
-            // the sum of its five quantities (10 + 100 + 200 + 300 + 400). Kladiva and Lopaty set
+            // the sum of its five receipts (10 + 100 + 200 + 300 + 400). Kladiva and Lopaty set
             // only MaxPocet and leave Pocet at its default.
             context.Karty.AddOrUpdate(
                 new Karta
@@ -102,7 +102,7 @@ namespace AutomatizovanySklad.Core.Migrations
                             DatumVytvoreni = DateTime.UtcNow,
                             UpravilId = 1,
                             VytvorilId = 1,
-                            TypTransakce = TypTransakce.Vydej
+                            TypTransakce = TypTransakce.Prijem
                         },
                         new Produkt()
                         {
@@ -112,7 +112,7 @@ namespace AutomatizovanySklad.Core.Migrations
                             DatumVytvoreni = DateTime.UtcNow,
                             UpravilId = 1,
                             VytvorilId = 1,
-                            TypTransakce = TypTransakce.Vydej
+                            TypTransakce = TypTransakce.Prijem
                         },
                        new Produkt()
                         {
@@ -122,7 +122,7 @@ namespace AutomatizovanySklad.Core.Migrations
                             DatumVytvoreni = DateTime.UtcNow,
                             UpravilId = 1,
                             VytvorilId = 1,
-                            TypTransakce = TypTransakce.Vydej
+                            TypTransakce = TypTransakce.Prijem
                         },
                         new Produkt()
                         {
@@ -132,7 +132,7 @@ namespace AutomatizovanySklad.Core.Migrations
                             DatumVytvoreni = DateTime.UtcNow,
                             UpravilId = 1,
                             VytvorilId = 1,
-                            TypTransakce = TypTransakce.Vydej
+                            TypTransakce = TypTransakce.Prijem
                         },
                         new Produkt()
                         {
@@ -142,7 +142,7 @@ namespace AutomatizovanySklad.Core.Migrations
                             DatumVytvoreni = DateTime.UtcNow,
                             UpravilId = 1,
                             VytvorilId = 1,
-                            TypTransakce = TypTransakce.Vydej
+                            TypTransakce = TypTransakce.Prijem
                         }
                     }
                 },

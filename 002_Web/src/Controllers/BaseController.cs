@@ -678,10 +678,9 @@ namespace Web.Controllers
                         Password = heslo
                     };
                     smtp.Credentials = credential;
-                    smtp.Host = "smtp.seznam.cz";
-                    // With EnableSsl on port 587, System.Net.Mail upgrades the connection by
-                    // STARTTLS. The sender address is also used as the login name.
-                    smtp.Port = 587;
+                    // Host and port come from <mailSettings> in Web.config. With EnableSsl,
+                    // System.Net.Mail upgrades the connection by STARTTLS. The sender address is
+                    // also used as the login name.
                     smtp.EnableSsl = true;
                     smtp.Send(message);
                 }
