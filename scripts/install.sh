@@ -8,3 +8,12 @@ apt-get update -qq
 apt-get install -y -qq mono-devel mono-fastcgi-server4 nginx-light libmono-sqlite4.0-cil \
     libmono-microsoft-web-infrastructure1.0-cil openssl ca-certificates > /dev/null
 (cd "$ROOT/002_Web/src" && npm ci --no-audit --no-fund)
+# The SMTP stand-in's certificate for localhost, trusted by Mono (update-ca-certificates runs Mono's hook).
+CERT="$ROOT/stubs/SmtpServer/cert"
+if [ ! -f "$CERT/localhost.crt" ]; then
+    mkdir -p "$CERT"
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost" -addext "subjectAltName=DNS:localhost" \
+        -keyout "$CERT/localhost.key" -out "$CERT/localhost.crt" 2> /dev/null
+fi
+cp "$CERT/localhost.crt" /usr/local/share/ca-certificates/sklad-smtp-localhost.crt
+update-ca-certificates > /dev/null

@@ -24,13 +24,15 @@ public sealed class Aplikace : IDisposable
         Adresar = Directory.CreateTempSubdirectory("sklad-test-").FullName;
         var web = Path.Combine(Adresar, "web");
         Kopiruj(Path.Combine(Koren, "002_Web", "src"), web);
-        PostaAdresar = Path.Combine(Adresar, "posta");
+        var smtpPort = VolnyPort().ToString();
+        File.WriteAllText(Path.Combine(web, "Web.config"), File.ReadAllText(Path.Combine(web, "Web.config")).Replace("port=\"2525\"", $"port=\"{smtpPort}\""));
+        PostaAdresar = Path.Combine(Adresar, "run", "posta");
         var port = VolnyPort();
         Url = $"http://127.0.0.1:{port}";
         _prostredi = new Dictionary<string, string>
         {
             ["WEB_ROOT"] = web, ["PORT"] = port.ToString(), ["FCGI_PORT"] = VolnyPort().ToString(),
-            ["RUN_DIR"] = Path.Combine(Adresar, "run"),
+            ["RUN_DIR"] = Path.Combine(Adresar, "run"), ["SMTP_PORT"] = smtpPort,
         };
         Spust("start.sh");
         using var klient = new HttpClient();
@@ -77,6 +79,19 @@ public sealed class Aplikace : IDisposable
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         return port;
+    }
+
+    /// <summary>The messages that the SMTP stand-in wrote, each with its base64 parts decoded.</summary>
+    public List<string> Posta()
+    {
+        if (!Directory.Exists(PostaAdresar)) return [];
+        return Directory.GetFiles(PostaAdresar, "*.eml").Select(soubor =>
+        {
+            var text = File.ReadAllText(soubor);
+            foreach (var blok in text.Split("\r\n\r\n").Select(b => b.Trim()).Where(b => b.Length > 0 && Regex.IsMatch(b, @"^[A-Za-z0-9+/=\r\n]+$")))
+                text += "\n" + System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(blok.Replace("\r\n", "")));
+            return text;
+        }).ToList();
     }
 
     private readonly HashSet<string> _ucty = new();

@@ -16,7 +16,7 @@ public class KartaTests(Aplikace aplikace)
     }
 
     private static string Pridej(Prohlizec skladnik, int karta, int pocet, string typ) =>
-        skladnik.PostSoubor("/Karta/VytvorProdukt", "upload", "prazdny.txt", [], ("KartaId", karta.ToString()), ("Kod", "K" + pocet),
+        skladnik.Post("/Karta/VytvorProdukt", ("KartaId", karta.ToString()), ("Kod", "K" + pocet),
             ("Cena", "10"), ("Pocet", pocet.ToString()), ("TypTransakce", typ));
 
     [Fact]
