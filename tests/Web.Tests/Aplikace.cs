@@ -94,6 +94,17 @@ public sealed class Aplikace : IDisposable
         }).ToList();
     }
 
+    /// <summary>A new card made by a manager through the create form; its Id.</summary>
+    public int VytvorKartu(string nazev, int maxPocet)
+    {
+        var stranka = Prihlas("jana@posta.example").Post("/Karta/Vytvor", ("Nazev", nazev), ("MernaJednotka", "2"), ("MaxPocet", maxPocet.ToString()));
+        return Prohlizec.Id(stranka, nazev + "</td>", "/Karta/Detail");
+    }
+
+    /// <summary>The stock that the card list shows for the card ("Pocet/MaxPocet").</summary>
+    public string Stav(string nazev) =>
+        Regex.Match(Prihlas("jana@posta.example").Get("/Karta/Index"), Regex.Escape(nazev) + @"</td>\s*<td>[^<]*</td>\s*<td>([^<]*)</td>").Groups[1].Value;
+
     private readonly HashSet<string> _ucty = new();
 
     /// <summary>A signed-in browser; the account is registered on first use (password "heslo123").</summary>

@@ -8,13 +8,6 @@ public class KartaTests(Aplikace aplikace)
 {
     private const string Odmitnuti = "Produkt není na skladě nebo byl přesáhnut maximální skladový prostor";
 
-    /// <summary>A new card made by a manager through the create form; its Id.</summary>
-    private int VytvorKartu(string nazev, int maxPocet)
-    {
-        var stranka = aplikace.Prihlas("jana@posta.example").Post("/Karta/Vytvor", ("Nazev", nazev), ("MernaJednotka", "2"), ("MaxPocet", maxPocet.ToString()));
-        return Prohlizec.Id(stranka, nazev + "</td>", "/Karta/Detail");
-    }
-
     private static string Pridej(Prohlizec skladnik, int karta, int pocet, string typ) =>
         skladnik.Post("/Karta/VytvorProdukt", ("KartaId", karta.ToString()), ("Kod", "K" + pocet),
             ("Cena", "10"), ("Pocet", pocet.ToString()), ("TypTransakce", typ));
@@ -32,7 +25,7 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void VytvoreniKartyAKontrolaNazvu()
     {
-        var id = VytvorKartu("Hřebíky", 500);
+        var id = aplikace.VytvorKartu("Hřebíky", 500);
         var vedouci = aplikace.Prihlas("jana@posta.example");
         var detail = vedouci.Get("/Karta/Detail/" + id);
         Assert.Contains("Paleta", detail);
@@ -46,7 +39,7 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void EditaceKartyZachovaAutora()
     {
-        var id = VytvorKartu("Pilky", 40);
+        var id = aplikace.VytvorKartu("Pilky", 40);
         var vedouci = aplikace.Prihlas("jana@posta.example");
         var formular = vedouci.Get("/Karta/Editovat/" + id);
         var pole = new[] { "Id", "Pocet", "DatumVytvoreni", "VytvorilId", "DatumUpravy", "UpravilId" }
@@ -63,7 +56,7 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void SmazaniKarty()
     {
-        var id = VytvorKartu("Kolečka", 10);
+        var id = aplikace.VytvorKartu("Kolečka", 10);
         var seznam = aplikace.Prihlas("jana@posta.example").Get("/Karta/Smazat/" + id);
         Assert.Contains("Karta byla úspěšně smazána.", seznam);
         Assert.DoesNotContain("Kolečka", seznam);
@@ -81,7 +74,7 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void PridaniProduktuSPrilohouAHranice()
     {
-        var id = VytvorKartu("Hadice", 10);
+        var id = aplikace.VytvorKartu("Hadice", 10);
         var skladnik = aplikace.Prihlas("karel@posta.example");
         var obsah = Encoding.UTF8.GetBytes("dodací podmínky");
         var detail = skladnik.PostSoubor("/Karta/VytvorProdukt", "upload", "podminky.txt", obsah, ("KartaId", id.ToString()), ("Kod", "H-1"),
@@ -102,7 +95,7 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void EditaceASmazaniProduktu()
     {
-        var id = VytvorKartu("Lana", 100);
+        var id = aplikace.VytvorKartu("Lana", 100);
         var skladnik = aplikace.Prihlas("karel@posta.example");
         var detail = Pridej(skladnik, id, 50, "0");
         var produkt = Prohlizec.Id(detail, "<td>K50</td>", "idProduktu");
