@@ -105,11 +105,6 @@ namespace Microsoft.AspNet.Identity
             return IdentityResult.Success;
         }
 
-        public IList<string> GetRoles(string userId)
-        {
-            return FindById(userId).Roles.Select(r => r.RoleName).ToList();
-        }
-
         public IdentityResult AddToRole(string userId, string role)
         {
             var user = FindById(userId);

@@ -126,9 +126,9 @@ public sealed class Prohlizec
     private readonly HttpClient _klient;
     public string Adresa { get; private set; }
 
-    public Prohlizec(string url, bool presmerovat = true)
+    public Prohlizec(string url)
     {
-        _klient = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = presmerovat })
+        _klient = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
             { BaseAddress = new Uri(url) };
     }
 

@@ -24,8 +24,7 @@ public class PostaTests(Aplikace aplikace)
     [Fact]
     public void UpozorneniNaPretizeniAMaleZasoby()
     {
-        var vedouci = aplikace.Prihlas("jana@posta.example");
-        var id = Prohlizec.Id(vedouci.Post("/Karta/Vytvor", ("Nazev", "Cement"), ("MernaJednotka", "0"), ("MaxPocet", "10")), "Cement</td>", "/Karta/Detail");
+        var id = aplikace.VytvorKartu("Cement", 10);
         var skladnik = aplikace.Prihlas("karel@posta.example");
         (string, string)[] Produkt(string pocet, string typ) =>
             [("KartaId", id.ToString()), ("Kod", "C"), ("Cena", "90"), ("Pocet", pocet), ("TypTransakce", typ)];
