@@ -17,3 +17,11 @@ if [ ! -f "$CERT/localhost.crt" ]; then
 fi
 cp "$CERT/localhost.crt" /usr/local/share/ca-certificates/sklad-smtp-localhost.crt
 update-ca-certificates > /dev/null
+# Mono's TLS reads its own copy of the store (/usr/share/.mono/new-certs/Trust, a file per subject hash);
+# where the hook left the certificate out of it, sync that copy from the whole bundle again.
+TRUST="/usr/share/.mono/new-certs/Trust/$(openssl x509 -subject_hash -noout -in "$CERT/localhost.crt").0"
+if [ "$(openssl x509 -noout -fingerprint -in "$TRUST" 2> /dev/null)" != "$(openssl x509 -noout -fingerprint -in "$CERT/localhost.crt")" ]; then
+    cert-sync /etc/ssl/certs/ca-certificates.crt > /dev/null
+fi
+# The application reaches the stand-in by the name in its certificate, localhost.
+getent ahostsv4 localhost > /dev/null || echo "127.0.0.1 localhost" >> /etc/hosts

@@ -15,6 +15,8 @@ public class PostaTests(Aplikace aplikace)
         var stranka = aplikace.Prihlas("karel@posta.example").PostSoubor("/Karta/Objednat", "fileUploader", "objednavka.txt",
             Encoding.UTF8.GetBytes("příloha objednávky"), ("VybranySubjektId", "2"), ("VybranaKartaId", "1"), ("Text", text));
         Assert.Contains("Email byl úspěšně odeslán.", stranka);
+        var chyba = System.Text.RegularExpressions.Regex.Match(stranka, "Chyba internetu[^<]*").Value;
+        Assert.True(chyba.Length == 0, chyba);
         var zprava = Assert.Single(aplikace.Posta(), z => z.Contains(text));
         Assert.Contains("To: karel@firma.example", zprava);
         Assert.Contains("filename=objednavka.txt", zprava);
