@@ -146,6 +146,11 @@ public sealed class Prohlizec
     public string Post(string url, params (string, string)[] pole) =>
         Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) }));
 
+    /// <summary>Adds an item (Kod "K" + pocet, Cena 10) to the card through the item form; typ "0" receipt, "1" issue.</summary>
+    public string PridejProdukt(int karta, int pocet, string typ) =>
+        Post("/Karta/VytvorProdukt", ("KartaId", karta.ToString()), ("Kod", "K" + pocet),
+            ("Cena", "10"), ("Pocet", pocet.ToString()), ("TypTransakce", typ));
+
     /// <summary>A multipart form with one file field.</summary>
     public string PostSoubor(string url, string poleSouboru, string nazev, byte[] obsah, params (string, string)[] pole)
     {

@@ -8,10 +8,6 @@ public class KartaTests(Aplikace aplikace)
 {
     private const string Odmitnuti = "Produkt není na skladě nebo byl přesáhnut maximální skladový prostor";
 
-    private static string Pridej(Prohlizec skladnik, int karta, int pocet, string typ) =>
-        skladnik.Post("/Karta/VytvorProdukt", ("KartaId", karta.ToString()), ("Kod", "K" + pocet),
-            ("Cena", "10"), ("Pocet", pocet.ToString()), ("TypTransakce", typ));
-
     [Fact]
     public void SeznamUkazeUkazkoveKarty()
     {
@@ -84,9 +80,9 @@ public class KartaTests(Aplikace aplikace)
         var produkt = Prohlizec.Id(detail, "Stáhnout podminky.txt", "idProduktu");
         Assert.Equal(obsah, skladnik.Stahni($"/Karta/Stahnout?idKarty={id}&idProduktu={produkt}"));
 
-        detail = Pridej(skladnik, id, 1, "0");
+        detail = skladnik.PridejProdukt(id, 1, "0");
         Assert.Contains(Odmitnuti, detail);
-        detail = Pridej(skladnik, id, 13, "1");
+        detail = skladnik.PridejProdukt(id, 13, "1");
         Assert.Contains(Odmitnuti, detail);
         Assert.Contains("12/10", detail);
         Assert.Equal(1, detail.Split("EditovatProdukt?").Length - 1);
@@ -97,7 +93,7 @@ public class KartaTests(Aplikace aplikace)
     {
         var id = aplikace.VytvorKartu("Lana", 100);
         var skladnik = aplikace.Prihlas("karel@posta.example");
-        var detail = Pridej(skladnik, id, 50, "0");
+        var detail = skladnik.PridejProdukt(id, 50, "0");
         var produkt = Prohlizec.Id(detail, "<td>K50</td>", "idProduktu");
         var formular = skladnik.Get($"/Karta/EditovatProdukt?idKarty={id}&idProduktu={produkt}");
         var pole = new[] { "Id", "KartaId", "DatumVytvoreni", "VytvorilId", "DatumUpravy", "UpravilId", "Kod", "Cena" }

@@ -28,17 +28,15 @@ public class PostaTests(Aplikace aplikace)
     {
         var id = aplikace.VytvorKartu("Cement", 10);
         var skladnik = aplikace.Prihlas("karel@posta.example");
-        (string, string)[] Produkt(string pocet, string typ) =>
-            [("KartaId", id.ToString()), ("Kod", "C"), ("Cena", "90"), ("Pocet", pocet), ("TypTransakce", typ)];
 
-        skladnik.Post("/Karta/VytvorProdukt", Produkt("10", "0"));
+        skladnik.PridejProdukt(id, 10, "0");
         var pretizeni = aplikace.Posta().Where(z => z.Contains("Přetížení skladu u skladové karty Cement !")).ToList();
         Assert.All(Vedouci, email => Assert.Contains(pretizeni, z => z.Contains("To: " + email)));
         Assert.DoesNotContain(pretizeni, z => z.Contains("To: karel@posta.example"));
 
-        skladnik.Post("/Karta/VytvorProdukt", Produkt("7", "1"));
+        skladnik.PridejProdukt(id, 7, "1");
         Assert.DoesNotContain(aplikace.Posta(), z => z.Contains("Malé zásoby u skladové karty Cement !"));
-        skladnik.Post("/Karta/VytvorProdukt", Produkt("1", "1"));
+        skladnik.PridejProdukt(id, 1, "1");
         var male = aplikace.Posta().Where(z => z.Contains("Malé zásoby u skladové karty Cement !")).ToList();
         Assert.All(Vedouci, email => Assert.Contains(male, z => z.Contains("To: " + email)));
     }
