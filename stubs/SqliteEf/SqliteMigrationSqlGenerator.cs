@@ -65,6 +65,7 @@ namespace SqliteEf
             }
             var nullable = sloupec.IsNullable != false;
             return Jmeno(sloupec.Name) + " " + typ + (sloupec.MaxLength.HasValue ? "(" + sloupec.MaxLength + ")" : "")
+                + (sloupec.Type == PrimitiveTypeKind.String ? " COLLATE " + RazeniSqlServeru.Jmeno : "")
                 + (nullable ? "" : " NOT NULL DEFAULT " + vychozi);
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for SQL Server: an Entity Framework 6 provider over SQLite (Mono.Data.Sqlite). EF's own SQL Server
-// generator writes each command; its T-SQL is rewritten for SQLite (TsqlPrepis) and run by SqliteCommand.
+// generator writes each command; its T-SQL is rewritten for SQLite (TsqlPrepis) and run by SqliteCommand. Text
+// columns compare as under SQL Server's default collation: ignoring case, not accents (RazeniSqlServeru).
 using System;
 using System.Data;
 using System.Data.Common;
@@ -10,6 +11,7 @@ using System.Data.Entity.Infrastructure.DependencyResolution;
 using System.Data.Entity.Migrations.Sql;
 using System.Data.Entity.SqlServer;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using Mono.Data.Sqlite;
 
@@ -22,6 +24,7 @@ namespace SqliteEf
 
         private SqliteProviderServices()
         {
+            SqliteFunction.RegisterFunction(typeof(RazeniSqlServeru));
             AddDependencyResolver(new SingletonDependencyResolver<Func<MigrationSqlGenerator>>(
                 () => new SqliteMigrationSqlGenerator(), InvariantName));
         }
@@ -93,6 +96,19 @@ namespace SqliteEf
                 }
                 return command;
             }
+        }
+    }
+
+    /// <summary>The text columns' collation (SQL Server's SQL_Latin1_General_CP1_CI_AS): case-insensitive for every
+    /// letter, Czech ones included, and accent-sensitive. SQLite's NOCASE folds ASCII letters only.</summary>
+    [SqliteFunction(Name = Jmeno, FuncType = FunctionType.Collation)]
+    internal sealed class RazeniSqlServeru : SqliteFunction
+    {
+        public const string Jmeno = "CI_AS";
+
+        public override int Compare(string param1, string param2)
+        {
+            return string.Compare(param1, param2, CultureInfo.InvariantCulture, CompareOptions.IgnoreCase);
         }
     }
 

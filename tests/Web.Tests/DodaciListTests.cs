@@ -46,10 +46,12 @@ public class DodaciListTests(Aplikace aplikace)
         var skladnik = aplikace.Prihlas("karel@posta.example");
         Assert.Equal("provedeno", Uloz(skladnik, "dl-kod", 0, (karta, 10)).GetProperty("Status").GetString());
         Assert.Equal("neplatnyNazev", Uloz(skladnik, "dl-kod", 0, (karta, 10)).GetProperty("Status").GetString());
+        Assert.Equal("neplatnyNazev", Uloz(skladnik, "DL-KOD", 0, (karta, 10)).GetProperty("Status").GetString());
         Assert.Equal("nedostatek", Uloz(skladnik, "dl-moc", 1, (karta, 5), (karta, 11)).GetProperty("Status").GetString());
         Assert.Equal("10/50", aplikace.Stav("Trubky"));
         Assert.DoesNotContain("dl-moc", skladnik.Get("/DodaciList/Index"));
         Assert.Equal("false", skladnik.Get("/DodaciList/ExistujeDodaciListVytvor?kodDodacihoListu=dl-kod"));
+        Assert.Equal("false", skladnik.Get("/DodaciList/ExistujeDodaciListVytvor?kodDodacihoListu=DL-KOD"));
         Assert.Equal("true", skladnik.Get("/DodaciList/ExistujeDodaciListVytvor?kodDodacihoListu=dl-volny"));
     }
 
