@@ -146,6 +146,15 @@ public sealed class Prohlizec
     public string Post(string url, params (string, string)[] pole) =>
         Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) }));
 
+    /// <summary>Posts a form of the page <paramref name="stranka"/> as a browser does: with the page's anti-forgery token and the page as Referer.</summary>
+    public string PostZeStranky(string stranka, string url, params (string, string)[] pole)
+    {
+        pole = pole.Append(("__RequestVerificationToken", Hodnota(Get(stranka), "__RequestVerificationToken"))).ToArray();
+        var pozadavek = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) };
+        pozadavek.Headers.Referrer = new Uri(_klient.BaseAddress, stranka);
+        return Text(Odeslat(pozadavek));
+    }
+
     /// <summary>Adds an item (Kod "K" + pocet, Cena 10) to the card through the item form; typ "0" receipt, "1" issue.</summary>
     public string PridejProdukt(int karta, int pocet, string typ) =>
         Post("/Karta/VytvorProdukt", ("KartaId", karta.ToString()), ("Kod", "K" + pocet),

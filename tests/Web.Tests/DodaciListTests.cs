@@ -37,6 +37,11 @@ public class DodaciListTests(Aplikace aplikace)
         Assert.Equal("30/100", aplikace.Stav("Palice"));
         Assert.Equal("20/100", aplikace.Stav("Rýče"));
         Assert.Contains("<td>dl-dva</td>", skladnik.Get("/DodaciList/Index"));
+
+        var vedouci = aplikace.Prihlas("jana@posta.example");
+        Assert.ThrowsAny<JsonException>(() => Uloz(vedouci, "dl-vedouci", 0, (kladivo, 5)));
+        Assert.Equal("30/100", aplikace.Stav("Palice"));
+        Assert.DoesNotContain("dl-vedouci", skladnik.Get("/DodaciList/Index"));
     }
 
     [Fact]
@@ -66,15 +71,21 @@ public class DodaciListTests(Aplikace aplikace)
         Assert.Equal("false", skladnik.Get($"/DodaciList/ExistujeDodaciListEditace?kodDodacihoListu=dl-zaklad&id={id}"));
         Assert.Equal("true", skladnik.Get($"/DodaciList/ExistujeDodaciListEditace?kodDodacihoListu=dl-edit&id={id}"));
         var pole = new[] { "Id", "DatumVytvoreni", "VytvorilId", "DatumUpravy", "UpravilId" }.Select(p => (p, Prohlizec.Hodnota(formular, p)))
-            .Append(("KodDodacihoListu", "dl-edit")).Append(("TypTransakce", "1")).Append(("VybranySubjektId", "1"));
-        Assert.Contains("Dodací list byl úspěšně editován.", skladnik.Post("/DodaciList/Editovat", pole.ToArray()));
+            .Append(("TypTransakce", "1")).Append(("VybranySubjektId", "2"));
+        var vedouci = aplikace.Prihlas("jana@posta.example");
+        vedouci.Post("/DodaciList/Editovat", pole.Append(("KodDodacihoListu", "dl-vedouci")).ToArray());
+        Assert.DoesNotContain("dl-vedouci", skladnik.Get("/DodaciList/Index"));
+        Assert.Contains("Dodací list byl úspěšně editován.", skladnik.Post("/DodaciList/Editovat", pole.Append(("KodDodacihoListu", "dl-edit")).ToArray()));
         Assert.Equal("30/100", aplikace.Stav("Dlaždice"));
         Assert.Contains("Nákup", skladnik.Get("/DodaciList/Detail/" + id));
+        Assert.Contains("selected=\"selected\" value=\"2\"", skladnik.Get("/DodaciList/Editovat/" + id));
 
         var produkt = Prohlizec.Id(skladnik.Get("/DodaciList/Detail/" + id), "dl-edit-0", "idProduktu");
         var polozka = skladnik.Get($"/DodaciList/EditovatProdukt?idKarty={karta}&idProduktu={produkt}");
         var polePolozky = new[] { "Id", "KartaId", "DatumVytvoreni", "VytvorilId", "DatumUpravy", "UpravilId", "Kod", "Cena", "Pocet" }
             .Select(p => (p, Prohlizec.Hodnota(polozka, p))).Append(("TypTransakce", "0"));
+        vedouci.Post("/DodaciList/EditovatProdukt", polePolozky.ToArray());
+        Assert.Equal("30/100", aplikace.Stav("Dlaždice"));
         Assert.Contains("Produkt byl úspěšně editován.", skladnik.Post("/DodaciList/EditovatProdukt", polePolozky.ToArray()));
         Assert.Equal("70/100", aplikace.Stav("Dlaždice"));
     }
@@ -86,12 +97,14 @@ public class DodaciListTests(Aplikace aplikace)
         var skladnik = aplikace.Prihlas("karel@posta.example");
         var prijem = IdZAdresy(Uloz(skladnik, "dl-prijem", 0, (karta, 40)));
         var vydej = IdZAdresy(Uloz(skladnik, "dl-vydej", 1, (karta, 30)));
-        var seznam = skladnik.Get("/DodaciList/Smazat/" + prijem);
+        var seznam = skladnik.PostZeStranky("/DodaciList/Index", "/DodaciList/Smazat/" + prijem);
         Assert.Contains("Nemůžeš smazat dodací list, sklad nemůže jít do mínusu nebo přes maximum!", seznam);
         Assert.Contains("<td>dl-prijem</td>", seznam);
         Assert.Equal("10/100", aplikace.Stav("Cihly"));
 
-        seznam = skladnik.Get("/DodaciList/Smazat/" + vydej);
+        skladnik.Get("/DodaciList/Smazat/" + vydej);
+        Assert.Equal("10/100", aplikace.Stav("Cihly"));
+        seznam = skladnik.PostZeStranky("/DodaciList/Index", "/DodaciList/Smazat/" + vydej);
         Assert.Contains("Dodací list byl úspěšně smazán.", seznam);
         Assert.DoesNotContain("dl-vydej", seznam);
         Assert.Equal("40/100", aplikace.Stav("Cihly"));
@@ -118,6 +131,10 @@ public class DodaciListTests(Aplikace aplikace)
         var smazani = new HttpRequestMessage(HttpMethod.Get, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
         smazani.Headers.Referrer = new Uri(stranka);
         skladnik.Odeslat(smazani);
+        var jinyList = "/DodaciList/PridatFaktury?idListu=" + IdZAdresy(Uloz(skladnik, "dl-jine", 0, (karta, 1)));
+        skladnik.PostZeStranky(jinyList, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
+        Assert.Contains("faktura.txt", skladnik.Get("/DodaciList/NactiFaktury/" + id));
+        skladnik.PostZeStranky(stranka, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
         Assert.Equal("/DodaciList/PridatFaktury?IdListu=" + id, skladnik.Adresa);
         Assert.Equal("[]", skladnik.Get("/DodaciList/NactiFaktury/" + id));
     }

@@ -53,7 +53,7 @@ public class KartaTests(Aplikace aplikace)
     public void SmazaniKarty()
     {
         var id = aplikace.VytvorKartu("Kolečka", 10);
-        var seznam = aplikace.Prihlas("jana@posta.example").Get("/Karta/Smazat/" + id);
+        var seznam = aplikace.Prihlas("jana@posta.example").PostZeStranky("/Karta/Index", "/Karta/Smazat/" + id);
         Assert.Contains("Karta byla úspěšně smazána.", seznam);
         Assert.DoesNotContain("Kolečka", seznam);
     }
@@ -102,7 +102,7 @@ public class KartaTests(Aplikace aplikace)
         Assert.Contains("Produkt byl úspěšně editován.", detail);
         Assert.Contains("70/100", detail);
 
-        detail = skladnik.Get($"/Karta/SmazatProdukt?idKarty={id}&idProduktu={produkt}");
+        detail = skladnik.PostZeStranky("/Karta/Detail/" + id, $"/Karta/SmazatProdukt?idKarty={id}&idProduktu={produkt}");
         Assert.Contains("Produkt byl úspěšně smazán.", detail);
         Assert.Contains("0/100", detail);
     }

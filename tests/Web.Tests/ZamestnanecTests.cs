@@ -81,7 +81,7 @@ public class ZamestnanecTests(Aplikace aplikace)
     {
         var id = Vytvor("Iva", "iva@posta.example", 0);
         aplikace.Prihlas("iva@posta.example");
-        var seznam = aplikace.Prihlas("pavel@posta.example").Get("/Zamestnanec/Deaktivovat/" + id);
+        var seznam = aplikace.Prihlas("pavel@posta.example").PostZeStranky("/Zamestnanec/Index", "/Zamestnanec/Deaktivovat/" + id);
         Assert.Contains("Zaměstnanec byl úspěšně deaktivován.", seznam);
         Assert.DoesNotContain("iva@posta.example", seznam);
         Assert.StartsWith("/Account/Prihlasit", Prihlaseni("iva@posta.example", "heslo123"));
@@ -92,6 +92,7 @@ public class ZamestnanecTests(Aplikace aplikace)
     {
         Vytvor("Ema", "ema@posta.example", 0);
         var ema = aplikace.Prihlas("ema@posta.example");
+        Assert.Contains("The Nové heslo field is required.", ema.Post("/Zamestnanec/ZmenitHeslo", ("Password", "")));
         Assert.Contains("Heslo změněno!", ema.Post("/Zamestnanec/ZmenitHeslo", ("Password", "noveheslo1")));
         Assert.Equal("/", ema.Adresa);
         Assert.Equal("/", Prihlaseni("ema@posta.example", "noveheslo1"));

@@ -73,6 +73,7 @@ namespace Web.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "Skladnici")]
         public ActionResult Editovat(DodaciListEditModel dodaciListModel)
         {
             if(ModelState.IsValid)
@@ -130,7 +131,7 @@ namespace Web.Controllers
                 }
                 
                 var dodaciList = DodaciListEditToEntita(dodaciListModel);
-                dodaciList.Subjekt = puvodniProdukty.Subjekt;
+                puvodniProdukty.Subjekt = dodaciList.Subjekt;
                 dodaciList.SeznamProduktu = puvodniProdukty.SeznamProduktu;
                 dodaciList = PridejDatumZmeny<DodaciList>(dodaciList);
                 dodaciList.JeAktivni = true;
@@ -144,6 +145,8 @@ namespace Web.Controllers
             return RedirectToAction("Index", "DodaciList");
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         [Authorize(Roles = "Skladnici")]
         public ActionResult Smazat(int id)
         {
@@ -195,6 +198,7 @@ namespace Web.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "Skladnici")]
         public ActionResult UlozDodaciList(DodaciListModel model)
         {
             if (ModelState.IsValid & model.Zaznamy.Count > 0)
@@ -336,7 +340,7 @@ namespace Web.Controllers
 
                     }
                 }
-                
+                else isSavedSuccessfully = false;
             }
             catch (Exception)
             {
@@ -384,9 +388,11 @@ namespace Web.Controllers
             return File(soubor.Obsah, soubor.TypSouboru, soubor.NazevSouboru);
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult VymazatFakturu(int id)
         {
-            string urlReferer = Request.UrlReferrer.Query;
+            string urlReferer = Request.UrlReferrer?.Query ?? "";
             int posIndex = urlReferer.IndexOf("=");
             int lenght = (urlReferer.Length - 1) - posIndex;
             string idSubstring = urlReferer.Substring(posIndex + 1, lenght);
@@ -396,11 +402,12 @@ namespace Web.Controllers
 
             if (success)
             {
-                var soubor = databaze.Soubory.First(s => s.Id == id);
+                var soubor = databaze.DodaciListy.First(d => d.Id == dodaciListId).Soubory.FirstOrDefault(s => s.Id == id);
 
-                databaze.Soubory.Remove(soubor);
+                if (soubor != null) databaze.Soubory.Remove(soubor);
                 databaze.SaveChanges();
             }
+            else return RedirectToAction("Index");
 
             return RedirectToAction("PridatFaktury", new { IdListu = dodaciListId });
         }
@@ -430,6 +437,7 @@ namespace Web.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "Skladnici")]
         public ActionResult EditovatProdukt(ProduktModel produktModel)
         {
             if (ModelState.IsValid)

@@ -209,11 +209,13 @@ namespace Web.Controllers
 		/// <param name="idKarty"></param>
 		/// <param name="idProduktu"></param>
 		/// <returns></returns>
+		[HttpPost]
+		[ValidateAntiForgeryToken]
 		[Authorize(Roles = "Skladnici")]
 		public ActionResult SmazatProdukt(int idKarty, int idProduktu)
 		{
 			var produktModel = databaze.Produkty.FirstOrDefault(z => z.Id == idProduktu);
-			databaze.Produkty.Remove(produktModel);
+			if (produktModel != null) databaze.Produkty.Remove(produktModel);
 			databaze.SaveChanges();
 			Success("Produkt byl úspěšně smazán.");
 			return RedirectToAction("Detail", "Karta", new { id = idKarty });
@@ -224,6 +226,8 @@ namespace Web.Controllers
 		/// </summary>
 		/// <param name="id"></param>
 		/// <returns></returns>
+		[HttpPost]
+		[ValidateAntiForgeryToken]
 		[Authorize(Roles = "Vedouci")]
 		public ActionResult Smazat(int id)
 		{
@@ -258,7 +262,7 @@ namespace Web.Controllers
 		{
 			var produktModel = databaze.Produkty.FirstOrDefault(z => z.Id == idProduktu);
 			Success("Stahování.");
-			if (produktModel != null) return File(produktModel.Soubor.Obsah, produktModel.Soubor.TypSouboru);
+			if (produktModel?.Soubor != null) return File(produktModel.Soubor.Obsah, produktModel.Soubor.TypSouboru);
 			Danger("Cyhba u stahování souboru.");
 			return RedirectToAction("Detail", "Karta", new { id = idKarty });
 		}

@@ -136,6 +136,8 @@ namespace Web.Controllers
 
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         [Authorize(Roles = "Vedouci")]
         public ActionResult Deaktivovat(int id)
         {
@@ -203,12 +205,14 @@ namespace Web.Controllers
         [Authorize(Roles = "Vedouci,Skladnici")]
         public ActionResult ZmenitHeslo(Models.Zamestnanec.HesloModel hesloModel)
         {
+            if (!ModelState.IsValid) return View(hesloModel);
             var korisnik = _userManager.FindById(User.Identity.GetUserId());
             korisnik.PasswordHash = _userManager.PasswordHasher.HashPassword(hesloModel.Password);
             var resultat = _userManager.Update(korisnik);
             if (!resultat.Succeeded)
             {
                 Danger("Nastala chyba!", false);
+                return RedirectToAction("Index", "Home");
             }
             Success("Heslo změněno!", false);
             _userManager.UpdateSecurityStamp(korisnik.Id);
