@@ -81,6 +81,16 @@ public sealed class Aplikace : IDisposable
         return port;
     }
 
+    /// <summary>Runs the database update step once more on the application's database, as README's command does.</summary>
+    public void AktualizujDatabazi()
+    {
+        var exe = Path.Combine(Koren, "003_AktualizaceDatabaze", "bin", "Debug", "net48", "AktualizaceDatabaze.exe");
+        using var proces = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", [exe, Path.Combine(Adresar, "web")]) { RedirectStandardOutput = true });
+        proces.StandardOutput.ReadToEnd();
+        proces.WaitForExit();
+        if (proces.ExitCode != 0) throw new InvalidOperationException("The update step failed.");
+    }
+
     /// <summary>The messages that the SMTP stand-in wrote, each with its base64 parts decoded.</summary>
     public List<string> Posta()
     {

@@ -77,7 +77,7 @@ public class DodaciListTests(Aplikace aplikace)
         Assert.DoesNotContain("dl-vedouci", skladnik.Get("/DodaciList/Index"));
         Assert.Contains("Dodací list byl úspěšně editován.", skladnik.Post("/DodaciList/Editovat", pole.Append(("KodDodacihoListu", "dl-edit")).ToArray()));
         Assert.Equal("30/100", aplikace.Stav("Dlaždice"));
-        Assert.Contains("Nákup", skladnik.Get("/DodaciList/Detail/" + id));
+        Assert.Matches(@"typ transakce:\s+Prodej", skladnik.Get("/DodaciList/Detail/" + id));
         Assert.Contains("selected=\"selected\" value=\"2\"", skladnik.Get("/DodaciList/Editovat/" + id));
 
         var produkt = Prohlizec.Id(skladnik.Get("/DodaciList/Detail/" + id), "dl-edit-0", "idProduktu");

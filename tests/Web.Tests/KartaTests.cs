@@ -11,8 +11,9 @@ public class KartaTests(Aplikace aplikace)
     [Fact]
     public void SeznamUkazeUkazkoveKarty()
     {
+        aplikace.AktualizujDatabazi();
         var stranka = aplikace.Prihlas("karel@posta.example").Get("/Karta/Index");
-        Assert.Contains("<td>Polystyrén</td>", stranka);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(stranka, "<td>Polystyrén</td>"));
         Assert.Contains("<td>1010/2000</td>", stranka);
         Assert.Contains("<td>Kladiva</td>", stranka);
         Assert.Contains("<td>Lopaty</td>", stranka);

@@ -7,9 +7,9 @@ namespace AutomatizovanySklad.Core.Entity
     /// </summary>
     public enum TypTransakce
     {
-        [Display(Name = "Prodej")]
-        Prijem,
         [Display(Name = "Nákup")]
+        Prijem,
+        [Display(Name = "Prodej")]
         Vydej
     }
 }

@@ -7,7 +7,8 @@ namespace AutomatizovanySklad.Core.Migrations
 
     /// <summary>
     /// Migration settings for AppDbContext. EF runs Seed below after migrations are applied, so the
-    /// sample data is written on every database update.
+    /// sample data is written on every database update: rows found by their e-mail or name are set
+    /// back to the sample values, the others are added.
     /// </summary>
     internal sealed class Configuration : DbMigrationsConfiguration<AutomatizovanySklad.Core.AppDbContext>
     {
@@ -26,7 +27,7 @@ namespace AutomatizovanySklad.Core.Migrations
         protected override void Seed(AutomatizovanySklad.Core.AppDbContext context)
         {
             // Four active employees: three have the Vedouci role and one is a Skladnik.
-            context.Zamestnanci.AddOrUpdate(
+            context.Zamestnanci.AddOrUpdate(z => z.Email,
                 new Zamestnanec{
                     Email = "pavel@posta.example",
                     Jmeno = "Pavel",
@@ -81,7 +82,7 @@ namespace AutomatizovanySklad.Core.Migrations
             // Three active stock cards. Only Polystyrén gets a product list, and its Pocet of 1010 equals
             // the sum of its five receipts (10 + 100 + 200 + 300 + 400). Kladiva and Lopaty set
             // only MaxPocet and leave Pocet at its default.
-            context.Karty.AddOrUpdate(
+            context.Karty.AddOrUpdate(k => k.Nazev,
                 new Karta
                 {
                     Nazev = "Polystyrén",
@@ -170,7 +171,7 @@ namespace AutomatizovanySklad.Core.Migrations
 
             // Two active partners. Each one's Adresa and Kontakt are built inline and saved
             // together with it.
-            context.Subjekty.AddOrUpdate(
+            context.Subjekty.AddOrUpdate(s => s.Jmeno,
                 new Subjekt
                 {
                     DatumUpravy = DateTime.UtcNow,
