@@ -53,12 +53,19 @@ public sealed class Aplikace : IDisposable
 
     private void Spust(string skript)
     {
-        var info = new System.Diagnostics.ProcessStartInfo(Path.Combine(Koren, "scripts", skript)) { RedirectStandardOutput = true };
+        var info = new System.Diagnostics.ProcessStartInfo(Path.Combine(Koren, "scripts", skript));
         foreach (var p in _prostredi) info.Environment[p.Key] = p.Value;
+        Proved(info, skript + " failed");
+    }
+
+    /// <summary>Runs the process to its end; a non-zero exit code throws with <paramref name="chyba"/>.</summary>
+    private static void Proved(System.Diagnostics.ProcessStartInfo info, string chyba)
+    {
+        info.RedirectStandardOutput = true;
         using var proces = System.Diagnostics.Process.Start(info);
         proces.StandardOutput.ReadToEnd();
         proces.WaitForExit();
-        if (proces.ExitCode != 0) throw new InvalidOperationException(skript + " failed");
+        if (proces.ExitCode != 0) throw new InvalidOperationException(chyba);
     }
 
     private static void Kopiruj(string z, string kam)
@@ -85,10 +92,7 @@ public sealed class Aplikace : IDisposable
     public void AktualizujDatabazi()
     {
         var exe = Path.Combine(Koren, "003_AktualizaceDatabaze", "bin", "Debug", "net48", "AktualizaceDatabaze.exe");
-        using var proces = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", [exe, Path.Combine(Adresar, "web")]) { RedirectStandardOutput = true });
-        proces.StandardOutput.ReadToEnd();
-        proces.WaitForExit();
-        if (proces.ExitCode != 0) throw new InvalidOperationException("The update step failed.");
+        Proved(new System.Diagnostics.ProcessStartInfo("mono", [exe, Path.Combine(Adresar, "web")]), "The update step failed.");
     }
 
     /// <summary>The messages that the SMTP stand-in wrote, each with its base64 parts decoded.</summary>
@@ -154,13 +158,16 @@ public sealed class Prohlizec
     public byte[] Stahni(string url) => Odeslat(new HttpRequestMessage(HttpMethod.Get, url)).Content.ReadAsByteArrayAsync().Result;
 
     public string Post(string url, params (string, string)[] pole) =>
-        Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) }));
+        Text(Odeslat(new HttpRequestMessage(HttpMethod.Post, url) { Content = Formular(pole) }));
+
+    private static FormUrlEncodedContent Formular(IEnumerable<(string, string)> pole) =>
+        new(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2)));
 
     /// <summary>Posts a form of the page <paramref name="stranka"/> as a browser does: with the page's anti-forgery token and the page as Referer.</summary>
     public string PostZeStranky(string stranka, string url, params (string, string)[] pole)
     {
-        pole = pole.Append(("__RequestVerificationToken", Hodnota(Get(stranka), "__RequestVerificationToken"))).ToArray();
-        var pozadavek = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(pole.Select(p => new KeyValuePair<string, string>(p.Item1, p.Item2))) };
+        var token = ("__RequestVerificationToken", Hodnota(Get(stranka), "__RequestVerificationToken"));
+        var pozadavek = new HttpRequestMessage(HttpMethod.Post, url) { Content = Formular(pole.Append(token)) };
         pozadavek.Headers.Referrer = new Uri(_klient.BaseAddress, stranka);
         return Text(Odeslat(pozadavek));
     }

@@ -128,13 +128,14 @@ public class DodaciListTests(Aplikace aplikace)
         Assert.Equal("faktura.txt", soubor.GetProperty("NazevSouboru").GetString());
         Assert.Equal(obsah, skladnik.Stahni("/DodaciList/StahnoutFakturu/" + soubor.GetProperty("Id").GetInt32()));
 
-        var smazani = new HttpRequestMessage(HttpMethod.Get, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
+        var smazat = "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32();
+        var smazani = new HttpRequestMessage(HttpMethod.Get, smazat);
         smazani.Headers.Referrer = new Uri(stranka);
         skladnik.Odeslat(smazani);
         var jinyList = "/DodaciList/PridatFaktury?idListu=" + IdZAdresy(Uloz(skladnik, "dl-jine", 0, (karta, 1)));
-        skladnik.PostZeStranky(jinyList, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
+        skladnik.PostZeStranky(jinyList, smazat);
         Assert.Contains("faktura.txt", skladnik.Get("/DodaciList/NactiFaktury/" + id));
-        skladnik.PostZeStranky(stranka, "/DodaciList/VymazatFakturu/" + soubor.GetProperty("Id").GetInt32());
+        skladnik.PostZeStranky(stranka, smazat);
         Assert.Equal("/DodaciList/PridatFaktury?IdListu=" + id, skladnik.Adresa);
         Assert.Equal("[]", skladnik.Get("/DodaciList/NactiFaktury/" + id));
     }
